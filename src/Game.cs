@@ -99,7 +99,7 @@ namespace Competition
                 case TahOpt.L: newX--; break;
             }
             bool inarea = newX >= 0 && newX < 10 && newY >= 0 && newY < 10;
-            var cell = Plan.SingleOrDefault(i => i.X == newX && i.Y == newY);
+            var cell = Plan.FirstOrDefault(i => i.X == newX && i.Y == newY);
             // A move is allowed when the target is on the board and is either empty or this
             // player's own base. The trailing "cell is Poklad" clause adds nothing, because a
             // Poklad is already a non-null cell that is not a Zakladna and so is rejected by the
