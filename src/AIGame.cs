@@ -104,8 +104,8 @@ namespace Competition
         }
 
         /// <summary>
-        /// With suppEnumC set, the visited check is skipped and treasures count as enterable. This
-        /// lets the move planner step onto the target treasure.
+        /// With suppEnumC set, the visited check is skipped and the locked treasure counts as
+        /// enterable. This lets the move planner step onto the target treasure.
         /// </summary>
         private bool ValidPole(int x, int y, bool suppEnumC = false)
         {
@@ -122,7 +122,7 @@ namespace Competition
             var cell = (g.Plan.Except(g.Plan.OfType<Hrac>())).SingleOrDefault(i => i.X == x && i.Y == y);
 
             //nedokazem sa tam dostat
-            if (cell is Zed || (!suppEnumC && cell is Poklad) || cell is Zakladna && ((Zakladna)cell).Mine == false || cell is Hrac && ((Hrac)cell).Mine == false)
+            if (cell is Zed || (cell is Poklad && (!suppEnumC || cell != locked)) || cell is Zakladna && ((Zakladna)cell).Mine == false || cell is Hrac && ((Hrac)cell).Mine == false)
                 return false;
 
             return true;
