@@ -27,6 +27,7 @@ namespace Competition
             g = new Game(adresaBox.Text);
             (sender as Button).Content = "začít novou hru";
             await g.Start();
+            board.Visibility = Visibility.Visible;
             DrawGame();
         }
 
