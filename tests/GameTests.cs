@@ -36,7 +36,7 @@ namespace Competition.Tests
         public async Task StartParsesTheBoard()
         {
             int port = FreePort();
-            using (var server = new Server(port))
+            using (new Server(port))
             {
                 var g = await Start(port);
 
