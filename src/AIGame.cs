@@ -162,9 +162,12 @@ namespace Competition
                 LockATreasure();
 
                 Hrac hrac = g.GetHrac();
+                // A refused move or an ended game would leave the player where it is, so either ends
+                // Play through its catch.
                 while (hrac.X != locked.X || hrac.Y != locked.Y)
                 {
-                    await g.Tah(GetNextStepTowardsTreasure());
+                    if (!await g.Tah(GetNextStepTowardsTreasure()) || g.GameEnded)
+                        throw new Exception();
                 }
 
                 // The route is built from the base toward the treasure. Reversing it and flipping
@@ -179,7 +182,8 @@ namespace Competition
                         case Game.TahOpt.L: op = Game.TahOpt.P; break;
                         case Game.TahOpt.P: op = Game.TahOpt.L; break;
                     }
-                    await g.Tah(op);
+                    if (!await g.Tah(op) || g.GameEnded)
+                        throw new Exception();
                 }
 
                 // This runs only when the return walk finished without an exception.
