@@ -99,8 +99,7 @@ namespace Competition
 
         private async void Window_KeyUp(object sender, KeyEventArgs e)
         {
-            // Arrow keys before a game has started are ignored; the move buttons have no such
-            // check.
+            // Arrow keys before a game has started are ignored, as are the move buttons.
             if (g == null)
                 return;
             switch (e.Key)
@@ -141,6 +140,8 @@ namespace Competition
 
         private async void PClick(object sender, RoutedEventArgs e)
         {
+            if (g == null)
+                return;
             bool x = await g.Tah(Game.TahOpt.P);
             if (!x)
                 CantExc();
@@ -149,6 +150,8 @@ namespace Competition
 
         private async void DClick(object sender, RoutedEventArgs e)
         {
+            if (g == null)
+                return;
             bool x = await g.Tah(Game.TahOpt.D);
             if (!x)
                 CantExc();
@@ -157,6 +160,8 @@ namespace Competition
 
         private async void LClick(object sender, RoutedEventArgs e)
         {
+            if (g == null)
+                return;
             bool x = await g.Tah(Game.TahOpt.L);
             if (!x)
                 CantExc();
@@ -165,6 +170,8 @@ namespace Competition
 
         private async void NClick(object sender, RoutedEventArgs e)
         {
+            if (g == null)
+                return;
             bool x = await g.Tah(Game.TahOpt.N);
             if (!x)
                 CantExc();
@@ -187,6 +194,9 @@ namespace Competition
 
         private async void Button_Click(object sender, RoutedEventArgs e)
         {
+            // Before an AI game has chosen its treasure there is nothing to step towards.
+            if (aiGame.locked == null)
+                return;
             await g.Tah(aiGame.GetNextStepTowardsTreasure());
             DrawGame();
         }
