@@ -242,8 +242,8 @@ namespace Competition
             }
             else
             {
-                var nstep = (from x in path select x.Definitions.SingleOrDefault(y => y.Poklad == locked)).OrderBy(x => x.Steps).FirstOrDefault();
-                next = path.FirstOrDefault(x => x.Definitions.SingleOrDefault(y => y.Poklad == locked).Steps == nstep.Steps);
+                var nstep = (from x in path select x.Definitions.SingleOrDefault(y => y.Poklad == locked)).Where(x => x != null).OrderBy(x => x.Steps).FirstOrDefault();
+                next = path.FirstOrDefault(x => x.Definitions.SingleOrDefault(y => y.Poklad == locked)?.Steps == nstep.Steps);
             }
 
             // Vertical moves win over horizontal ones. Only one axis ever differs for a neighbour
@@ -280,8 +280,8 @@ namespace Competition
                 }
                 else
                 {
-                    var nstep = (from x in path select x.Definitions.SingleOrDefault(y => y.Poklad == locked)).OrderBy(x => x.Steps).FirstOrDefault();
-                    next = path.FirstOrDefault(x => x.Definitions.SingleOrDefault(y => y.Poklad == locked).Steps == nstep.Steps);
+                    var nstep = (from x in path select x.Definitions.SingleOrDefault(y => y.Poklad == locked)).Where(x => x != null).OrderBy(x => x.Steps).FirstOrDefault();
+                    next = path.FirstOrDefault(x => x.Definitions.SingleOrDefault(y => y.Poklad == locked)?.Steps == nstep.Steps);
                 }
 
                 if (next.Y > curY)

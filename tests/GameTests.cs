@@ -129,6 +129,13 @@ namespace Competition.Tests
 
                 Assert.Equal(new[] { 5, 0, 30 }, new[] { hrac.X, hrac.Y, hrac.Poklad });
                 Assert.Equal(Enumerable.Repeat(Game.TahOpt.P, 4), ai.GetPathToHomeFromTreasure());
+
+                // the 05 at (3,1) is taken after planning: its cell now has no step counts
+                await g.Tah(Game.TahOpt.L);
+                await g.Tah(Game.TahOpt.L);
+                Assert.True(await g.Tah(Game.TahOpt.D));
+                Assert.Equal(Game.TahOpt.N, ai.GetNextStepTowardsTreasure());
+                Assert.Equal(Enumerable.Repeat(Game.TahOpt.P, 4), ai.GetPathToHomeFromTreasure());
             }
         }
     }
