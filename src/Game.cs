@@ -32,7 +32,7 @@ namespace Competition
             id = data[0].Trim();
             tahuCelkem=tahu = int.Parse(data[1].Trim());
             Plan = new List<Pole>();
-            // Own player is added before parsing, so GetHrac(false) never returns null afterwards.
+            // Own playe is added before parsing, so GetHrac(false) never returns null afterwards.
             Plan.Add(new Hrac() { Mine = true, Celkem = 0, Poklad = 0 });
             for (int i = 2; i < 12; i++)
             {
@@ -40,19 +40,18 @@ namespace Competition
                 // example, offset 6 is column 3.
                 for (int j = 0; j < 10 * 2; j+=2)
                 {
-                    string polee = data[i].Substring(j, 2);
-                    switch (polee)
+                    string cell = data[i].Substring(j, 2);
+                    switch (cell)
                     {
                         case "++":Plan.Add(new Zakladna() { Mine = true, X = j / 2, Y = i-2 });break;
                         case "--":Plan.Add(new Zakladna() { Mine = false, X = j / 2, Y = i-2 });break;
                         case "..":break;
                         case "XX":Plan.Add(new Zed() { X = j / 2, Y = i-2 });break;
-                        default: Plan.Add(new Poklad() { Hodnota = int.Parse( polee), X = j / 2, Y = i-2 });break;
+                        default: Plan.Add(new Poklad() { Hodnota = int.Parse( cell), X = j / 2, Y = i-2 });break;
                     }
                 }
             }
-            string[] hrac;
-            hrac = data[12].Split(' ');
+            string[] hrac = data[12].Split(' ');
             var playe = GetHrac(false);
             // The server sends 1-based coordinates and the board uses 0-based ones. For example,
             // "3 5" becomes X=2, Y=4.
@@ -63,8 +62,7 @@ namespace Competition
             // The opponent line is optional and the opponent is created the first time it appears.
             if (data.Length == 14)
             {
-                string[] opponent;
-                opponent = data[13].Split(' ');
+                string[] opponent = data[13].Split(' ');
                 playe = GetHrac(true);
                 if (playe == null)
                     Plan.Add(playe = new Hrac() { Mine = false, Celkem = 0, Poklad = 0 });
@@ -78,7 +76,7 @@ namespace Competition
         public Hrac GetHrac(bool opp=false)
         {
             // SingleOrDefault throws if Plan holds two players on the same side.
-            return Plan.SingleOrDefault(x => x is Hrac && ((x as Competition.Hrac).Mine==!opp)) as Hrac;
+            return Plan.SingleOrDefault(x => x is Hrac && ((x as Hrac).Mine==!opp)) as Hrac;
         }
 
         public enum TahOpt
@@ -100,10 +98,9 @@ namespace Competition
             }
             bool inarea = newX >= 0 && newX < 10 && newY >= 0 && newY < 10;
             var cell = Plan.FirstOrDefault(i => i.X == newX && i.Y == newY);
-            // A move is allowed when the target is on the board and is either empty or this
-            // player's own base. The trailing "cell is Poklad" clause adds nothing, because a
-            // Poklad is already a non-null cell that is not a Zakladna and so is rejected by the
-            // left side.
+            // A move is allowed when the target is on the board and is empty, this playe's own
+            // base or a treasure. The trailing "cell is Poklad" clause is what admits a treasure,
+            // which the left side rejects as a non-null cell that is not a Zakladna.
             return inarea && (!(cell != null && (!(cell is Zakladna) || !(cell as Zakladna).Mine)) || cell is Poklad);
         }
 
@@ -128,15 +125,15 @@ namespace Competition
                 Pole pole = null;
                 for (int j = 0; j < 10 * 2; j += 2)
                 {
-                    string polee = data[i].Substring(j, 2);
-                    switch (polee)
+                    string cell = data[i].Substring(j, 2);
+                    switch (cell)
                     {
                         case "++":
                         case "--":
                         case "XX":
                             break;
                         // An empty cell in the reply means the treasure there was taken, so the
-                        // stored entry at that spot is dropped. Players are excluded, so a player
+                        // stored entry at that spot is dropped. Players are excluded, so a playe
                         // standing on the cell stays in Plan.
                         case "..": pole = Plan.Where(x => !(x is Hrac)).SingleOrDefault(x => x.X == j/2 && x.Y == i-2);
                             if (pole != null)
@@ -146,8 +143,7 @@ namespace Competition
                     }
                 }
             }
-            string[] hrac;
-            hrac = data[12].Split(' ');
+            string[] hrac = data[12].Split(' ');
             var playe = GetHrac(false);
             playe.X = int.Parse(hrac[0]) - 1;
             playe.Y = int.Parse(hrac[1]) - 1;
@@ -155,8 +151,7 @@ namespace Competition
             playe.Celkem = int.Parse(hrac[3]);
             if (data.Length == 14)
             {
-                string[] opponent;
-                opponent = data[13].Split(' ');
+                string[] opponent = data[13].Split(' ');
                 playe = GetHrac(true);
                 if (playe == null)
                     Plan.Add(playe = new Hrac() { Mine = false, Celkem = 0, Poklad = 0 });
