@@ -132,20 +132,20 @@ namespace Competition
         /// A cell keeps at most one entry per treasure. If a later walk reaches it in fewer steps,
         /// the smaller count replaces the old one.
         /// </summary>
-        public void SaveDef(AIPole def1, Poklad pokl, int currSteps)
+        public void SaveDef(AIPole aiPole, Poklad pokl, int currSteps)
         {
-            var def2 = def1.Definitions.SingleOrDefault(x => x.Poklad == pokl);
+            var existing = aiPole.Definitions.SingleOrDefault(x => x.Poklad == pokl);
 
-            if (def2 != null)
+            if (existing != null)
             {
-                if (def2.Steps > currSteps)
+                if (existing.Steps > currSteps)
                 {
-                    def2.Steps = currSteps;
+                    existing.Steps = currSteps;
                 }
             }
             else
             {
-                def1.Definitions.Add(new AIBonusDef() { Poklad = pokl, Steps = currSteps });
+                aiPole.Definitions.Add(new AIBonusDef() { Poklad = pokl, Steps = currSteps });
             }
         }
 
@@ -200,15 +200,15 @@ namespace Competition
 
             // Distances from the player's cell and from its own base are added, so a treasure
             // counts only if both can reach it.
-            var home = Pole.SingleOrDefault(x => x.X == hrac.X && x.Y == hrac.Y).Definitions;
-            var safe = Pole.SingleOrDefault(x => x.X == bas.X && x.Y == bas.Y).Definitions;
+            var fromPlayer = Pole.SingleOrDefault(x => x.X == hrac.X && x.Y == hrac.Y).Definitions;
+            var fromBase = Pole.SingleOrDefault(x => x.X == bas.X && x.Y == bas.Y).Definitions;
             var inter = new List<AIBonusDef>();
 
-            foreach(var i in safe)
+            foreach(var i in fromBase)
             {
-                var home_ = home.SingleOrDefault(x => x.Poklad == i.Poklad);
-                if (home_ != null)
-                    inter.Add(new AIBonusDef() { Poklad = i.Poklad, Steps = i.Steps + home_.Steps });
+                var playerDef = fromPlayer.SingleOrDefault(x => x.Poklad == i.Poklad);
+                if (playerDef != null)
+                    inter.Add(new AIBonusDef() { Poklad = i.Poklad, Steps = i.Steps + playerDef.Steps });
             }
 
             // Only round trips within the remaining moves qualify. Rank is value per step in
@@ -264,8 +264,6 @@ namespace Competition
         public IEnumerable<Game.TahOpt> GetPathToHomeFromTreasure()
         {
             var bas = g.Plan.OfType<Zakladna>().SingleOrDefault(x => x.Mine);
-            var first = Pole.SingleOrDefault(x => x.X == bas.X && x.Y == bas.Y).Definitions;
-
             int curX = bas.X, curY = bas.Y;
 
             while (true)
