@@ -142,8 +142,7 @@ namespace Competition
         {
             if (g == null)
                 return;
-            bool x = await g.Tah(Game.TahOpt.P);
-            if (!x)
+            if (!await g.Tah(Game.TahOpt.P))
                 CantExc();
             DrawGame();
         }
@@ -152,8 +151,7 @@ namespace Competition
         {
             if (g == null)
                 return;
-            bool x = await g.Tah(Game.TahOpt.D);
-            if (!x)
+            if (!await g.Tah(Game.TahOpt.D))
                 CantExc();
             DrawGame();
         }
@@ -162,8 +160,7 @@ namespace Competition
         {
             if (g == null)
                 return;
-            bool x = await g.Tah(Game.TahOpt.L);
-            if (!x)
+            if (!await g.Tah(Game.TahOpt.L))
                 CantExc();
             DrawGame();
         }
@@ -172,8 +169,7 @@ namespace Competition
         {
             if (g == null)
                 return;
-            bool x = await g.Tah(Game.TahOpt.N);
-            if (!x)
+            if (!await g.Tah(Game.TahOpt.N))
                 CantExc();
             DrawGame();
         }
