@@ -32,7 +32,7 @@ namespace Competition
             id = data[0].Trim();
             tahuCelkem=tahu = int.Parse(data[1].Trim());
             Plan = new List<Pole>();
-            // Own playe is added before parsing, so GetHrac(false) never returns null afterwards.
+            // Own player is added before parsing, so GetHrac(false) never returns null afterwards.
             Plan.Add(new Hrac() { Mine = true, Celkem = 0, Poklad = 0 });
             for (int i = 2; i < 12; i++)
             {
@@ -98,7 +98,7 @@ namespace Competition
             }
             bool inarea = newX >= 0 && newX < 10 && newY >= 0 && newY < 10;
             var cell = Plan.FirstOrDefault(i => i.X == newX && i.Y == newY);
-            // A move is allowed when the target is on the board and is empty, this playe's own
+            // A move is allowed when the target is on the board and is empty, this player's own
             // base or a treasure. The trailing "cell is Poklad" clause is what admits a treasure,
             // which the left side rejects as a non-null cell that is not a Zakladna.
             return inarea && (!(cell != null && (!(cell is Zakladna) || !(cell as Zakladna).Mine)) || cell is Poklad);
@@ -133,7 +133,7 @@ namespace Competition
                         case "XX":
                             break;
                         // An empty cell in the reply means the treasure there was taken, so the
-                        // stored entry at that spot is dropped. Players are excluded, so a playe
+                        // stored entry at that spot is dropped. Players are excluded, so a player
                         // standing on the cell stays in Plan.
                         case "..": pole = Plan.Where(x => !(x is Hrac)).SingleOrDefault(x => x.X == j/2 && x.Y == i-2);
                             if (pole != null)
